@@ -3,10 +3,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Steel;
 using Autodesk.Revit.UI;
-using AppForms;
-using AppClasses;
-using AS = Autodesk.SteelConnections;
-using ASD = ASObjectsMgd;
 
 namespace MireVo
 {

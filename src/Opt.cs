@@ -8,7 +8,7 @@ using System.Xml.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using EvvarixToolLic;
+using BimacadToolLic;
 
 namespace MireVo
 {

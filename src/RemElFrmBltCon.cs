@@ -8,6 +8,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using SDB = Autodesk.SteelConnectionsDB;
+using Modelling = Autodesk.AdvanceSteel.Modelling;
+using Connection = Autodesk.AdvanceSteel.Connection;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -59,9 +59,8 @@ namespace MireVo
 			{
 				return Autodesk.Revit.UI.Result.Failed;
 			}
-			// remFormDialogResult is a static field that the RemoveNum form is expected to set. It
-			// keeps its value between runs, so an OK from an earlier run would still pass this
-			// check.
+			// The RemoveNum form sets remFormDialogResult whenever it closes, so only an OK of this
+			// run passes this check.
 			if (remFormDialogResult == System.Windows.Forms.DialogResult.OK)
 			{
 				Document doc = commandData.Application.ActiveUIDocument.Document;

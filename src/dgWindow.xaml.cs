@@ -11,8 +11,8 @@ namespace MireVo
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // The grid shows whatever Command.sharedParametersList holds when the window loads.
-            dgSharedParameters.ItemsSource = Command.sharedParametersList;
+            // The grid shows whatever Command.sharedParamsList holds when the window loads.
+            dgSharedParameters.ItemsSource = Command.sharedParamsList;
         }
     }
     
