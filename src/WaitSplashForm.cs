@@ -31,6 +31,9 @@ namespace MireVo
         /// </summary>
         public void Close()
         {
+            // The form is made on the splash thread: wait until it exists, or a quick caller finds
+            // no form yet and the splash stays open.
+            while (loadthread != null && (wait == null || !wait.IsHandleCreated)) Thread.Sleep(10);
             if (wait != null)
             {
                 // The form belongs to the splash thread, so closing must be marshalled with

@@ -53,7 +53,16 @@ namespace RevitHost
             if (command == null) return 0;
 
             var before = model.Describe();
-            Result result = model.Run((IExternalCommand)Activator.CreateInstance(assembly.GetType(command, true)), picks);
+            Result result = Result.Failed;
+            try
+            {
+                result = model.Run((IExternalCommand)Activator.CreateInstance(assembly.GetType(command, true)), picks);
+            }
+            catch (Exception e)
+            {
+                // Revit reports a command's exception and goes on; so does the host.
+                Console.WriteLine("Command stopped: " + e.GetType().Name + ": " + e.Message);
+            }
             // A modeless form of the add-in stays usable, as in Revit, until it is closed.
             while (System.Windows.Forms.Application.OpenForms.Count > 0)
             {
