@@ -1,6 +1,7 @@
 // Stand-in for the Revit host (not Revit): loads the add-in named by its manifest, calls OnStartup,
 // runs one command on a model file with the picks given, and prints what the command changed.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -18,12 +19,10 @@ namespace RevitHost
         {
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: RevitHost.exe <manifest.addin> <model.xml> [Command.Class] [--pick id[,id...]]...");
+                Console.WriteLine("usage: RevitHost.exe <manifest.addin> <model.xml> [Command.Class [--pick id[,id...]]...]...");
                 return 2;
             }
             Model model = new Model(File.ReadAllText(args[1]));
-            string command = args.Length > 2 && !args[2].StartsWith("--") ? args[2] : null;
-            string[] picks = args.Select((a, i) => i > 0 && args[i - 1] == "--pick" ? a : null).Where(a => a != null).ToArray();
 
             // As Revit does, the add-in's own dependencies are found in its folder.
             string addInFolder = Path.GetDirectoryName(Path.GetFullPath(args[0]));
@@ -50,8 +49,25 @@ namespace RevitHost
                 foreach (RibbonPanel panel in tab.Value)
                     Console.WriteLine("  Panel " + panel.Name + string.Concat(panel.GetItems().OfType<PushButton>().Select(b => "\n    Button " + b.ItemText.Replace("\n", " ") + " -> " + b.ClassName)));
             }
-            if (command == null) return 0;
+            // Commands run one after another on the same model, as clicks do; each takes the picks
+            // that follow it.
+            for (int i = 2; i < args.Length; i++)
+            {
+                string command = args[i];
+                List<string> picks = new List<string>();
+                while (i + 2 < args.Length && args[i + 1] == "--pick")
+                {
+                    picks.Add(args[i + 2]);
+                    i += 2;
+                }
+                Console.WriteLine(command + ":");
+                RunCommand(model, assembly, command, picks.ToArray());
+            }
+            return 0;
+        }
 
+        private static void RunCommand(Model model, Assembly assembly, string command, string[] picks)
+        {
             var before = model.Describe();
             Result result = Result.Failed;
             try
@@ -78,7 +94,6 @@ namespace RevitHost
                 if (was != now) Console.WriteLine("  " + key + ": " + (was ?? "(none)") + " -> " + (now ?? "(none)"));
             }
             Console.WriteLine("Result: " + result);
-            return 0;
         }
     }
 }
