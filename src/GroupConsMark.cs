@@ -99,8 +99,7 @@ namespace MireVo
                 //здесь создаем пул цветов для заполнения
                 //жестко закодируем 14 цветов которыми будем заполнять группы
                 int numOfColors = 0;
-                // Fourteen colours; groups beyond the fourteenth all share the last one. Entries
-                // two and thirteen are the same colour.
+                // Fourteen colours; groups beyond the fourteenth all share the last one.
                 Color[] colorPull = {
                     new Color( 255, 255, 000),
                     new Color( 000, 255, 000 ),
@@ -114,7 +113,7 @@ namespace MireVo
                     new Color( 000, 128, 128 ),
                     new Color( 255, 128, 128 ),
                     new Color( 000, 128, 192 ),
-                    new Color( 255, 000, 128 ),
+                    new Color( 128, 064, 000 ),
                     new Color( 128, 128, 128 )
                  };
 
@@ -188,74 +187,72 @@ namespace MireVo
             foreach (Element element in structuralElements)
             {
                 Parameter grNum = element.get_Parameter(GroupNumParam_guid);
-                if (grNum != null)
+                // An instance's own group value wins over its type's, and one with no value or no
+                // such parameter (bound to types) falls back to its type's group; a number seen
+                // only on instances still gets a new group and the next free colour.
+                if (grNum != null && grNum.HasValue) //заполняем Id балок по шаринг параметру
                 {
-                    // An instance's own group value wins over its type's; a number seen only on
-                    // instances still gets a new group and the next free colour.
-                    if (grNum.HasValue) //заполняем Id балок по шаринг параметру
+                    int grNumValue = grNum.AsInteger();
+                    bool existingGroupNumAdded = false;
+                    foreach (Groups group in groupsOfStructuresList)
                     {
-                        int grNumValue = grNum.AsInteger();
-                        bool existingGroupNumAdded = false;
-                        foreach (Groups group in groupsOfStructuresList)
+                        if (grNumValue == group.groupNum)
                         {
-                            if (grNumValue == group.groupNum)
+                            existingGroupNumAdded = true;
+                            ElementId elemId = element.Id;
+                            if (elemId != null)
                             {
-                                existingGroupNumAdded = true;
-                                ElementId elemId = element.Id;
-                                if (elemId != null)
-                                {
-                                    group.elmentIds.Add(elemId);
-                                }
-                                break;
+                                group.elmentIds.Add(elemId);
                             }
-                        }
-                        // Here the group is created with no family/type pairs, so instances
-                        // without a value cannot fall back to it.
-                        if (existingGroupNumAdded == false)
-                        {
-                            if (numOfColors > colorPull.Count() - 1) //проверяем чтоб не переполнить пул цветов там всего 14
-                            {
-                                numOfColors = colorPull.Count() - 1;
-                            }
-                            Groups newGroup = new Groups
-                            {
-                                groupNum = grNumValue,
-                                color = colorPull[numOfColors],
-                                elmentIds = { element.Id }
-                            };
-                            groupsOfStructuresList.Add(newGroup);
-                            numOfColors++;
+                            break;
                         }
                     }
-                    else //проверяем что грНум шаринг параметр пустой, значит заполняем по семейству имени типа (использовать грНум семейства, если он есть)
+                    // Here the group is created with no family/type pairs, so instances
+                    // without a value cannot fall back to it.
+                    if (existingGroupNumAdded == false)
                     {
-                        Parameter elementFamily = element.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM);
-                        if (elementFamily != null)
+                        if (numOfColors > colorPull.Count() - 1) //проверяем чтоб не переполнить пул цветов там всего 14
                         {
-                            if (elementFamily.HasValue && element.Name != null)
+                            numOfColors = colorPull.Count() - 1;
+                        }
+                        Groups newGroup = new Groups
+                        {
+                            groupNum = grNumValue,
+                            color = colorPull[numOfColors],
+                            elmentIds = { element.Id }
+                        };
+                        groupsOfStructuresList.Add(newGroup);
+                        numOfColors++;
+                    }
+                }
+                else //проверяем что грНум шаринг параметр пустой, значит заполняем по семейству имени типа (использовать грНум семейства, если он есть)
+                {
+                    Parameter elementFamily = element.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM);
+                    if (elementFamily != null)
+                    {
+                        if (elementFamily.HasValue && element.Name != null)
+                        {
+                            bool grNumAdded = false;
+                            foreach (Groups group in groupsOfStructuresList)
                             {
-                                bool grNumAdded = false;
-                                foreach (Groups group in groupsOfStructuresList)
+                                foreach (Tuple<string, string> nameOfFamilyTypes in group.famNameitemNameList)
                                 {
-                                    foreach (Tuple<string, string> nameOfFamilyTypes in group.famNameitemNameList)
+                                    // Comparison is exact and case-sensitive on the family's
+                                    // display string and the element name.
+                                    if (nameOfFamilyTypes.Item1 == elementFamily.AsValueString() && nameOfFamilyTypes.Item2 == element.Name)
                                     {
-                                        // Comparison is exact and case-sensitive on the family's
-                                        // display string and the element name.
-                                        if (nameOfFamilyTypes.Item1 == elementFamily.AsValueString() && nameOfFamilyTypes.Item2 == element.Name)
-                                        {
-                                            ElementId elemId = element.Id;
-                                            if (elemId != null)
-                                            {                                        
-                                                group.elmentIds.Add(elemId);
-                                                grNumAdded = true;
-                                                break;
-                                            }
+                                        ElementId elemId = element.Id;
+                                        if (elemId != null)
+                                        {                                        
+                                            group.elmentIds.Add(elemId);
+                                            grNumAdded = true;
+                                            break;
                                         }
                                     }
-                                    if (grNumAdded)
-                                    {
-                                        break;
-                                    }
+                                }
+                                if (grNumAdded)
+                                {
+                                    break;
                                 }
                             }
                         }

@@ -97,7 +97,7 @@ namespace MireVo
 								{
 									if (elmParam.StorageType == StorageType.String) elmParam.Set("");
 									if (elmParam.StorageType == StorageType.Integer) elmParam.Set(0);
-									if (elmParam.StorageType == StorageType.Double) elmParam.Set(0);
+									if (elmParam.StorageType == StorageType.Double) elmParam.Set(0.0);
 								}
 							}
 						}
@@ -124,7 +124,7 @@ namespace MireVo
 							{
 								if (elmParam.StorageType == StorageType.String) elmParam.Set("");
 								if (elmParam.StorageType == StorageType.Integer) elmParam.Set(0);
-								if (elmParam.StorageType == StorageType.Double) elmParam.Set(0);
+								if (elmParam.StorageType == StorageType.Double) elmParam.Set(0.0);
 							}
 						}
 					}
