@@ -118,39 +118,33 @@ namespace MireVo
             // another language or licence state will not match and a new one is created.
             List<RibbonPanel> panelsCol = revitApp.GetRibbonPanels(ribbonTabName);
 
-            // Each match ends the loop at once, so at most one existing panel is reused and the
-            // rest are created again below.
+            // Every existing panel of the tab is matched; only the panels not found are created
+            // below.
             foreach (RibbonPanel r in panelsCol)
             {
                 if (r.Name == sRibbonPanelNum)
                 {
                     ribbonPanelNum = r;
-                    break;
                 }
                 else if (r.Name == sRibbonPanelMrk)
                 {
                     ribbonPanelMrk = r;
-                    break;
                 }
                 else if (r.Name == sRibbonPanelInd)
                 {
                     ribbonPanelInd = r;
-                    break;
                 }
                 else if (r.Name == sRibbonPanelCon)
                 {
                     ribbonPanelCon = r;
-                    break;
                 }
                 else if (r.Name == sRibbonPanelBeam)
                 {
                     ribbonPanelBeam = r;
-                    break;
                 }
                 else if (r.Name == sRibbonPanelOpt)
                 {
                     ribbonPanelOpt = r;
-                    break;
                 }
             }
 

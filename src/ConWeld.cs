@@ -247,20 +247,22 @@ namespace MireVo
 		{
 			// A plain Revit transaction. Starting it fails if another transaction is already open
 			// on the document, so PaintSolid must be called outside one.
-			Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(doc);
-			t.Start("Create AVF Style");
-			AnalysisDisplayColoredSurfaceSettings settings = new AnalysisDisplayColoredSurfaceSettings();
-			settings.ShowContourLines = true;
-			// 50 percent transparency keeps the painted elements visible through the fill.
-			settings.Transparency = 50;
-			AnalysisDisplayColorSettings cSettings = new AnalysisDisplayColorSettings();
-			cSettings.MaxColor = new Autodesk.Revit.DB.Color(250, 0, 0);
-			AnalysisDisplayLegendSettings lSettings = new AnalysisDisplayLegendSettings();
-			lSettings.ShowLegend = false;
-			++adsNum;
-			AnalysisDisplayStyle ads = AnalysisDisplayStyle.CreateAnalysisDisplayStyle(doc, "Paint Solid" + adsNum.ToString(), settings, cSettings, lSettings);
-			view.AnalysisDisplayStyleId = ads.Id;
-			t.Commit();
+			using (Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(doc))
+			{
+				t.Start("Create AVF Style");
+				AnalysisDisplayColoredSurfaceSettings settings = new AnalysisDisplayColoredSurfaceSettings();
+				settings.ShowContourLines = true;
+				// 50 percent transparency keeps the painted elements visible through the fill.
+				settings.Transparency = 50;
+				AnalysisDisplayColorSettings cSettings = new AnalysisDisplayColorSettings();
+				cSettings.MaxColor = new Autodesk.Revit.DB.Color(250, 0, 0);
+				AnalysisDisplayLegendSettings lSettings = new AnalysisDisplayLegendSettings();
+				lSettings.ShowLegend = false;
+				++adsNum;
+				AnalysisDisplayStyle ads = AnalysisDisplayStyle.CreateAnalysisDisplayStyle(doc, "Paint Solid" + adsNum.ToString(), settings, cSettings, lSettings);
+				view.AnalysisDisplayStyleId = ads.Id;
+				t.Commit();
+			}
 		}
 	}
 }

@@ -24,8 +24,8 @@ namespace MireVo
             // This must be set before OptForm is built, because its constructor reads
             // VersionNumber from it.
             rvtApp = commandData.Application.Application;
-            OptForm optForm = new OptForm();
-            optForm.ShowDialog();
+            using (OptForm optForm = new OptForm())
+                optForm.ShowDialog();
             return Result.Succeeded;
         }
     }

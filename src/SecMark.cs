@@ -42,7 +42,7 @@ namespace MireVo
                     new Color(0,128,128),
                     new Color(255,128,128),
                     new Color(0,128,192),
-                    new Color(255,0,128),
+                    new Color(128,64,0),
                     new Color(128,128,128)
                 };
 
