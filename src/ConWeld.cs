@@ -51,7 +51,7 @@ namespace MireVo
 				using (FabricationTransaction ft = new FabricationTransaction(doc, true, "Get fabrication weld"))
 				{
 					FilerObject result = Command.UgetFilerObject(doc, pickedObject);
-					if ((FilerObject)null != result)
+					if (result != null)
 					{
 						if (result is Autodesk.AdvanceSteel.Modelling.WeldPattern)
 						{
@@ -73,7 +73,7 @@ namespace MireVo
 								// Weld results skip objects of beam type, while the bolt branch
 								// below keeps them. A handle that does not resolve to an object is
 								// skipped in both branches.
-								if ((FilerObject)null == fo || fo.Type() == AstFilerObjTypeEnum.kBeam)
+								if (fo == null || fo.Type() == AstFilerObjTypeEnum.kBeam)
 								{
 									continue;
 								}
@@ -113,7 +113,7 @@ namespace MireVo
 							{
 								string handle = id.Handle;
 								FilerObject fo = FilerObject.GetFilerObjectByHandle(handle);
-								if ((FilerObject)null != fo)
+								if (fo != null)
 								{
 									Reference revitRef = Command.UgetRefFromHandle(doc, handle);
 									if (revitRef != null)
@@ -196,9 +196,8 @@ namespace MireVo
 			List<CurveLoop> cloops = new List<CurveLoop>();
 			cloops.Add(edgeLoop);
 			// Create solid with Extrude
-			Solid Solid = GeometryCreationUtilities.CreateExtrusionGeometry(cloops, XYZ.BasisZ, height);
-			Solid solid = SolidUtils.CreateTransformed(Solid, bbox.Transform);
-			return solid;
+			Solid extrusion = GeometryCreationUtilities.CreateExtrusionGeometry(cloops, XYZ.BasisZ, height);
+			return SolidUtils.CreateTransformed(extrusion, bbox.Transform);
 		}
 
 		public static void PaintSolid(Document doc, Solid s, double value)
