@@ -44,10 +44,8 @@ namespace MireVo
                 Autodesk.Revit.DB.Document document = commandData.Application.ActiveUIDocument.Document;
                 Autodesk.Revit.UI.UIApplication uiapp = commandData.Application.ActiveUIDocument.Application;
                 Autodesk.Revit.UI.UIDocument uidoc = uiapp.ActiveUIDocument;
+                // Picking twice in a row gives the connector first and the parts to attach second.
                 Autodesk.Revit.UI.Selection.Selection selection = uidoc.Selection;
-                // Same Selection object as above; picking twice in a row gives the connector first
-                // and the parts to attach second.
-                Autodesk.Revit.UI.Selection.Selection selection2 = uidoc.Selection;
 
                 // Проверить корректность выборки
                 Reference reference;
@@ -57,7 +55,7 @@ namespace MireVo
                 try
                 {
                     reference = selection.PickObject(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose Bolts or Welds"));
-                    referenceList = selection2.PickObjects(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose elements to connect.") + Lang.ReadINI(App.LangPath, "Dialog", "Click Done at the top of the window to complete your selection."));
+                    referenceList = selection.PickObjects(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose elements to connect.") + Lang.ReadINI(App.LangPath, "Dialog", "Click Done at the top of the window to complete your selection."));
                 }
                 catch (Exception)
                 {
@@ -101,12 +99,9 @@ namespace MireVo
                             FilerObject o = Command.UgetFilerObject(document, reference1);
                             if (o != null)
                             {
-                                Plate s = o as Plate;
-                                if (s != null || (o as Beam != null))
+                                if (o is Plate || o is Beam)
                                 {
-                                    {
-                                        vSecPlt.Add(o);
-                                    }
+                                    vSecPlt.Add(o);
                                 }
                             }
                         }
@@ -123,7 +118,7 @@ namespace MireVo
                                 // kNone.
                                 AtomicElement.eAssemblyLocation location;
                                 Autodesk.AdvanceSteel.Connection.Connection vCon = bltPattern.GetConnection();
-                                if ((FilerObject)null != (FilerObject)vCon)
+                                if (vCon != null)
                                 {
                                     location = vCon.getCommonLocation();
                                 }
@@ -172,7 +167,7 @@ namespace MireVo
                                 // location, or kNone without one.
                                 AtomicElement.eAssemblyLocation location;
                                 Autodesk.AdvanceSteel.Connection.Connection vCon = weldPattern.GetConnection();
-                                if ((FilerObject)null != (FilerObject)vCon)
+                                if (vCon != null)
                                 {
                                     location = vCon.getCommonLocation();
                                 }

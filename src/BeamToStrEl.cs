@@ -30,12 +30,12 @@ namespace MireVo
                 Autodesk.Revit.UI.Selection.Selection sel = uidoc.Selection;
 
                 //Check selection.
-                IList<Reference> preferences;
+                IList<Reference> pickList;
                 try
                 {
                     // Cancelling the pick throws, and the command ends as Failed with the model
                     // unchanged.
-                    preferences = sel.PickObjects(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Select elements to be converted into Revit structural elements.") + " " + Lang.ReadINI(App.LangPath, "Dialog", "Click Done at the top of the window to complete your selection."));
+                    pickList = sel.PickObjects(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Select elements to be converted into Revit structural elements.") + " " + Lang.ReadINI(App.LangPath, "Dialog", "Click Done at the top of the window to complete your selection."));
                 }
                 catch (Exception)
                 {
@@ -44,32 +44,32 @@ namespace MireVo
 
                 // GUIDs are gathered inside the fabrication transaction and the deletes run
                 // afterwards in a normal Revit transaction; the two are kept apart.
-                List<Guid> preferencesList = new List<Guid>();
+                List<Guid> steelGuids = new List<Guid>();
                 //Commit transaction, to be able to revert if error
                 using (FabricationTransaction Tr1 = new FabricationTransaction(doc, false, "Turn beams to structural elements"))
                 {
                     //set structuralMember
-                    foreach (Reference preference in preferences)
+                    foreach (Reference pick in pickList)
                     {
-                        Element element = doc.GetElement(preference.ElementId);
+                        Element element = doc.GetElement(pick.ElementId);
                         SteelElementProperties steelElementProperties = SteelElementProperties.GetSteelElementProperties(element);
 
                         // Elements without fabrication data are skipped and are not deleted.
                         if (steelElementProperties != null)
                         {
                             Guid steelGuid = steelElementProperties.UniqueID;
-                            preferencesList.Add(steelGuid);
+                            steelGuids.Add(steelGuid);
                         }
                     }
                     ((FabricationOnlyTransaction)Tr1).Commit(); // Saves the transaction.
                 }
 
-                // Turn beans into structural elements.
+                // Turn beams into structural elements.
                 using (Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(doc))
                 {
                     t.Start("Turn beams to structural elements");
 
-                    foreach (Guid guid in preferencesList)
+                    foreach (Guid guid in steelGuids)
                     {
                         // The GUID resolves to the Advance Steel object's reference, not to the
                         // picked Revit element, so that object is what gets deleted.

@@ -37,19 +37,18 @@ namespace MireVo
             UIApplication uiApp = commandData.Application.ActiveUIDocument.Application;
             UIDocument uiDoc = uiApp.ActiveUIDocument;
             Selection sel = uiDoc.Selection;
-            Selection sel1 = uiDoc.Selection;
 
-            Reference  PickElem1;
+            Reference patternPick;
             IList<Reference> pickList;
 
             // Cancelling either pick throws, which ends the command as failed with no transaction
             // opened.
             try
             {
-                PickElem1 = sel.PickObject(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose Bolts or Welds"));
+                patternPick = sel.PickObject(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose Bolts or Welds"));
                 // The same elements may be picked here as in the first pick; only beams and plates
                 // among them are kept below.
-                pickList = sel1.PickObjects(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose elements to disconnect.") + " " + Lang.ReadINI(App.LangPath, "Dialog", "Click Done at the top of the window to complete your selection."));
+                pickList = sel.PickObjects(ObjectType.Element, Lang.ReadINI(App.LangPath, "Dialog", "Choose elements to disconnect.") + " " + Lang.ReadINI(App.LangPath, "Dialog", "Click Done at the top of the window to complete your selection."));
             }
             catch (Exception)
             {
@@ -60,10 +59,10 @@ namespace MireVo
             {
                 List<FilerObject> beams_plates_List = new List<FilerObject>();
 
-                FilerObject boltPattern = Command.UgetFilerObject(doc, PickElem1);
+                FilerObject pattern = Command.UgetFilerObject(doc, patternPick);
                 // A picked element with no steel object behind it ends the command; the
                 // transaction is disposed without a commit.
-                if (boltPattern == null)
+                if (pattern == null)
                     return Result.Failed;
 
                 foreach (Reference r in pickList)
@@ -83,28 +82,28 @@ namespace MireVo
                     return Result.Failed;
                 }
 
-                Modelling.BoltPattern bltp = boltPattern as Modelling.BoltPattern;
+                Modelling.BoltPattern bltp = pattern as Modelling.BoltPattern;
                 if (bltp != null)
                 {
                     AtomicElement at = bltp;
                     // If the pattern has no connection, the default location is used when querying
                     // its connected objects.
-                    AtomicElement.eAssemblyLocation mEl_i_assLocation = default(AtomicElement.eAssemblyLocation);
+                    AtomicElement.eAssemblyLocation location = default(AtomicElement.eAssemblyLocation);
                     Connection.Connection connection = bltp.GetConnection();
                     if (null != connection)
                     {
-                        mEl_i_assLocation = connection.getCommonLocation();
+                        location = connection.getCommonLocation();
                     }
 
                     IEnumerable<ObjectId> beams_plates_Connectedobjs;
-                    _ = at.GetConnectedObjects(out beams_plates_Connectedobjs, mEl_i_assLocation);
+                    at.GetConnectedObjects(out beams_plates_Connectedobjs, location);
                     // Removal is only tried when the pattern currently has connected objects;
                     // otherwise the transaction commits unchanged.
                     if (beams_plates_Connectedobjs.Count() > 0)
                     {
                         bltp.RemoveConnectedObjects(beams_plates_List.ToArray());
                         IEnumerable<ObjectId> beams_plates_Connectedobjs_AfterRemove;
-                        _ = at.GetConnectedObjects(out beams_plates_Connectedobjs_AfterRemove, mEl_i_assLocation);
+                        at.GetConnectedObjects(out beams_plates_Connectedobjs_AfterRemove, location);
                         // A pattern left with no connected objects is not kept: the removal is
                         // cancelled and the command fails.
                         if (beams_plates_Connectedobjs_AfterRemove.Count() == 0)
@@ -118,24 +117,24 @@ namespace MireVo
                 {
                     // Same steps as the bolt branch, for a weld pattern; a picked object that is
                     // neither is committed with no change.
-                    Modelling.WeldPattern weldP = boltPattern as Modelling.WeldPattern;
+                    Modelling.WeldPattern weldP = pattern as Modelling.WeldPattern;
                     if (weldP != null)
                     {
                         AtomicElement at = weldP;
-                        AtomicElement.eAssemblyLocation mEl_i_assLocation = default(AtomicElement.eAssemblyLocation);
+                        AtomicElement.eAssemblyLocation location = default(AtomicElement.eAssemblyLocation);
                         Connection.Connection connection = weldP.GetConnection();
                         if (null != connection)
                         {
-                            mEl_i_assLocation = connection.getCommonLocation();
+                            location = connection.getCommonLocation();
                         }
 
                         IEnumerable<ObjectId> beams_plates_Connectedobjs;
-                        _ = at.GetConnectedObjects(out beams_plates_Connectedobjs, mEl_i_assLocation);
+                        at.GetConnectedObjects(out beams_plates_Connectedobjs, location);
                         if (beams_plates_Connectedobjs.Count() > 0)
                         {
                             weldP.RemoveConnectedObjects(beams_plates_List.ToArray());
                             IEnumerable<ObjectId> beams_plates_Connectedobjs_AfterRemove;
-                            _ = at.GetConnectedObjects(out beams_plates_Connectedobjs_AfterRemove, mEl_i_assLocation);
+                            at.GetConnectedObjects(out beams_plates_Connectedobjs_AfterRemove, location);
                             if (beams_plates_Connectedobjs_AfterRemove.Count() == 0)
                             {
                                 trns.CancelTransaction();

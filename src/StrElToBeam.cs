@@ -49,10 +49,10 @@ namespace MireVo
                 foreach (Reference r in pickList)
                 {
                     Element elem = doc.GetElement(r.ElementId);
-                    SteelElementProperties mEl_steelProp = SteelElementProperties.GetSteelElementProperties(elem);
+                    SteelElementProperties steelElementProperties = SteelElementProperties.GetSteelElementProperties(elem);
                     // Only elements that don't yet have steel element properties are converted;
                     // those already converted are skipped.
-                    if (null == mEl_steelProp)
+                    if (null == steelElementProperties)
                     {
                         structuralElem.Add(r.ElementId);
                     }
