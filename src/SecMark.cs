@@ -26,8 +26,6 @@ namespace MireVo
             UIApplication uiApp = commandData.Application.ActiveUIDocument.Application;
             List<PreliminaryPart> PreliminaryParts = new List<PreliminaryPart>();
 
-            PreliminaryParts.Clear();
-
             // Up to 14 colours; the last one is reused for every name past the thirteenth.
             Color[] Colors = new Color[] {
                     new Color(255,255,0),
@@ -60,15 +58,15 @@ namespace MireVo
             elems_all_model.AddRange(elems_all_model_col);
             foreach (Element e in elems_all_model)
             {
-                string f_named = e.Name;
+                string name = e.Name;
                 bool isContainsPart = false;
                 // Elements are grouped by element name; the first element with a name creates the
                 // group and fixes its colour.
                 foreach (var part in PreliminaryParts)
                 {
-                    if (part.familyName == f_named)
+                    if (part.elementName == name)
                     {
-                        part.elmentIds.Add(e.Id);
+                        part.elementIds.Add(e.Id);
                         isContainsPart = true;
                         break;
                     }
@@ -82,9 +80,9 @@ namespace MireVo
                     if (i > 13) i = 13;
                     PreliminaryPart newPreliminaryPart = new PreliminaryPart()
                     {
-                        familyName = f_named,
+                        elementName = name,
                         color = Colors[i],
-                        elmentIds = new List<ElementId>() { e.Id }
+                        elementIds = new List<ElementId>() { e.Id }
                     };
                     PreliminaryParts.Add(newPreliminaryPart);
                     i++;
@@ -94,7 +92,7 @@ namespace MireVo
             foreach (PreliminaryPart part in PreliminaryParts)
             {
                 // Each group is applied in its own transaction.
-                MelementGraphicOverridingColor(doc, part.elmentIds, part.color, 0);
+                MelementGraphicOverridingColor(doc, part.elementIds, part.color, 0);
             }
             return Result.Succeeded;
         }
@@ -107,14 +105,13 @@ namespace MireVo
         public static void MelementGraphicOverridingColor(Document doc, List<ElementId> elementIds, Color color, int transparency)
         {
             FilteredElementCollector Fillcollector = new FilteredElementCollector(doc);
-            Fillcollector.OfClass(typeof(FillPatternElement));
             // First() throws if the document holds no solid fill pattern.
             FillPatternElement solidFill = Fillcollector.OfClass(typeof(FillPatternElement)).Cast<FillPatternElement>().Where(a => a.GetFillPattern().IsSolidFill).First();
 
-            OverrideGraphicSettings overiredSettings = new OverrideGraphicSettings();
-            overiredSettings.SetSurfaceForegroundPatternColor(color);
-            overiredSettings.SetSurfaceForegroundPatternId(solidFill.Id);
-            overiredSettings.SetSurfaceTransparency(transparency);
+            OverrideGraphicSettings overrideSettings = new OverrideGraphicSettings();
+            overrideSettings.SetSurfaceForegroundPatternColor(color);
+            overrideSettings.SetSurfaceForegroundPatternId(solidFill.Id);
+            overrideSettings.SetSurfaceTransparency(transparency);
 
             using (Transaction t = new Transaction(doc, "color"))
             {
@@ -124,7 +121,7 @@ namespace MireVo
                 {
                     // Ids whose element no longer exists are skipped.
                     if (doc.GetElement(id) != null)
-                        doc.ActiveView.SetElementOverrides(id, overiredSettings);
+                        doc.ActiveView.SetElementOverrides(id, overrideSettings);
                 }
                 t.Commit();
             }
@@ -135,9 +132,9 @@ namespace MireVo
         /// </summary>
         public class PreliminaryPart
         {
-            public string familyName;
+            public string elementName;
             public Color color;
-            public List<ElementId> elmentIds = new List<ElementId>();
+            public List<ElementId> elementIds = new List<ElementId>();
         }
     }
 }
