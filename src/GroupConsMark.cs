@@ -22,7 +22,7 @@ namespace MireVo
             public int groupNum;
             public Color color;
             public List<Tuple<string, string>> famNameitemNameList = new List<Tuple<string, string>>();
-            public List<ElementId> elmentIds = new List<ElementId>();
+            public List<ElementId> elementIds = new List<ElementId>();
         }
 
         /// <summary>
@@ -42,11 +42,11 @@ namespace MireVo
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(MireVo.Command.xmlParemetersFilePath);
                 XmlElement xRoot = xmlDoc.DocumentElement;
-                foreach (XmlNode xBaz in xRoot)
+                foreach (XmlNode xSection in xRoot)
                 {
-                    if (xBaz.Name == "numbering_parameters")
+                    if (xSection.Name == "numbering_parameters")
                     {
-                        foreach (XmlNode xNode in xBaz)
+                        foreach (XmlNode xNode in xSection)
                         {
                             // Nodes without attributes are skipped, but a node that has attributes
                             // and lacks "value" makes value null, and the exception lands in the
@@ -94,13 +94,12 @@ namespace MireVo
                 MireVo.Command.MgetSharedParameters(doc);
                 //здесь создаем список с названиями и цветами групп
                 List<Groups> groupsOfStructuresList = new List<Groups>();
-                groupsOfStructuresList.Clear();
 
                 //здесь создаем пул цветов для заполнения
                 //жестко закодируем 14 цветов которыми будем заполнять группы
                 int numOfColors = 0;
                 // Fourteen colours; groups beyond the fourteenth all share the last one.
-                Color[] colorPull = {
+                Color[] colorPool = {
                     new Color( 255, 255, 000),
                     new Color( 000, 255, 000 ),
                     new Color( 000, 255, 255 ),
@@ -119,58 +118,55 @@ namespace MireVo
 
                 //выгружаем все типоразмеры колонн и балок, читаем параметры групп в каждом item, name семейства добавляем их в groupsOfStructuresList
                 List<Element> markBeams = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralFraming).WhereElementIsElementType().Cast<Element>().ToList(); //типоразмеры балок
-                List<Element> markTrusses = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralColumns).WhereElementIsElementType().Cast<Element>().ToList(); //типоразмеры колонн
+                List<Element> markColumns = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralColumns).WhereElementIsElementType().Cast<Element>().ToList(); //типоразмеры колонн
                 
-                // typeTags is the same list object as markBeams, so AddRange also grows markBeams.
-                List<Element> typeTags = markBeams; //формируем список с типоразмерами балок и колонн
-                typeTags.AddRange(markTrusses);                
-                foreach (Element typeTag in typeTags)
+                // elementTypes is the same list object as markBeams, so AddRange also grows markBeams.
+                List<Element> elementTypes = markBeams; //формируем список с типоразмерами балок и колонн
+                elementTypes.AddRange(markColumns);                
+                foreach (Element elementType in elementTypes)
                 {
                     // Element types without the shared parameter return null and are left out of
                     // every group.
-                    Parameter grNum = typeTag.get_Parameter(GroupNumParam_guid);
+                    Parameter grNum = elementType.get_Parameter(GroupNumParam_guid);
                     if (grNum != null)
                     {
-                        if (grNum != null)
+                        if (grNum.HasValue)
                         {
-                            if (grNum.HasValue)
+                            int grNumValue = grNum.AsInteger();
+                        
+                            // The cast assumes every framing or column type is a FamilySymbol;
+                            // any other type would give null and throw on FamilyName.
+                            FamilySymbol fs = doc.GetElement(elementType.Id) as FamilySymbol; //FamilySymbol это выгружаемый типоразмер
+                            if (fs.FamilyName != null)
                             {
-                                int grNumValue = grNum.AsInteger();
-                            
-                                // The cast assumes every framing or column type is a FamilySymbol;
-                                // any other type would give null and throw on FamilyName.
-                                FamilySymbol fs = doc.GetElement(typeTag.Id) as FamilySymbol; //FamilySymbol это выгружаемый типоразмер
-                                if (fs.FamilyName != null)
+                                bool existingGroupNumAdded = false;
+                                // Groups are matched by number only; the first type seen with
+                                // a number fixes that group's colour.
+                                foreach (Groups group in groupsOfStructuresList)
                                 {
-                                    bool existingGroupNumAdded = false;
-                                    // Groups are matched by number only; the first type seen with
-                                    // a number fixes that group's colour.
-                                    foreach (Groups group in groupsOfStructuresList)
+                                    if (grNumValue == group.groupNum)
                                     {
-                                        if (grNumValue == group.groupNum)
-                                        {
-                                            group.famNameitemNameList.Add(new Tuple<string, string>(fs.FamilyName, typeTag.Name));
-                                            existingGroupNumAdded = true;
-                                            break;
-                                        }
+                                        group.famNameitemNameList.Add(new Tuple<string, string>(fs.FamilyName, elementType.Name));
+                                        existingGroupNumAdded = true;
+                                        break;
                                     }
-                                    if (existingGroupNumAdded == false)
+                                }
+                                if (existingGroupNumAdded == false)
+                                {
+                                    // Clamps the index so group 15 and later reuse index 13
+                                    // rather than running past the array.
+                                    if (numOfColors > colorPool.Count() - 1) //проверяем чтоб не переполнить пул цветов там всего 14
                                     {
-                                        // Clamps the index so group 15 and later reuse index 13
-                                        // rather than running past the array.
-                                        if (numOfColors > colorPull.Count() - 1) //проверяем чтоб не переполнить пул цветов там всего 14
-                                        {
-                                            numOfColors = colorPull.Count() - 1;
-                                        }
-                                        Groups newGroup = new Groups
-                                        {
-                                            groupNum = grNumValue,
-                                            color = colorPull[numOfColors],
-                                            famNameitemNameList = { new Tuple<string, string>(fs.FamilyName, typeTag.Name) }
-                                        };
-                                        groupsOfStructuresList.Add(newGroup);
-                                        numOfColors++;
+                                        numOfColors = colorPool.Count() - 1;
                                     }
+                                    Groups newGroup = new Groups
+                                    {
+                                        groupNum = grNumValue,
+                                        color = colorPool[numOfColors],
+                                        famNameitemNameList = { new Tuple<string, string>(fs.FamilyName, elementType.Name) }
+                                    };
+                                    groupsOfStructuresList.Add(newGroup);
+                                    numOfColors++;
                                 }
                             }
                         }
@@ -179,11 +175,11 @@ namespace MireVo
 
             //выгружаем балки и колонны из проекта читаем их номера групп и заполняем в elementIds
             List<Element> beams = new FilteredElementCollector(doc).WhereElementIsNotElementType().OfCategory(BuiltInCategory.OST_StructuralFraming).ToList();
-            List<Element> trusses = new FilteredElementCollector(doc).WhereElementIsNotElementType().OfCategory(BuiltInCategory.OST_StructuralColumns).ToList();              
+            List<Element> columns = new FilteredElementCollector(doc).WhereElementIsNotElementType().OfCategory(BuiltInCategory.OST_StructuralColumns).ToList();              
             // As with the types, structuralElements aliases beams, which therefore also receives
             // the columns.
             List<Element> structuralElements = beams; //формируем список с балками и колоннами в проекте
-            structuralElements.AddRange(trusses);
+            structuralElements.AddRange(columns);
             foreach (Element element in structuralElements)
             {
                 Parameter grNum = element.get_Parameter(GroupNumParam_guid);
@@ -202,7 +198,7 @@ namespace MireVo
                             ElementId elemId = element.Id;
                             if (elemId != null)
                             {
-                                group.elmentIds.Add(elemId);
+                                group.elementIds.Add(elemId);
                             }
                             break;
                         }
@@ -211,15 +207,15 @@ namespace MireVo
                     // without a value cannot fall back to it.
                     if (existingGroupNumAdded == false)
                     {
-                        if (numOfColors > colorPull.Count() - 1) //проверяем чтоб не переполнить пул цветов там всего 14
+                        if (numOfColors > colorPool.Count() - 1) //проверяем чтоб не переполнить пул цветов там всего 14
                         {
-                            numOfColors = colorPull.Count() - 1;
+                            numOfColors = colorPool.Count() - 1;
                         }
                         Groups newGroup = new Groups
                         {
                             groupNum = grNumValue,
-                            color = colorPull[numOfColors],
-                            elmentIds = { element.Id }
+                            color = colorPool[numOfColors],
+                            elementIds = { element.Id }
                         };
                         groupsOfStructuresList.Add(newGroup);
                         numOfColors++;
@@ -244,7 +240,7 @@ namespace MireVo
                                         ElementId elemId = element.Id;
                                         if (elemId != null)
                                         {                                        
-                                            group.elmentIds.Add(elemId);
+                                            group.elementIds.Add(elemId);
                                             grNumAdded = true;
                                             break;
                                         }
@@ -266,7 +262,7 @@ namespace MireVo
                 {
                     // Each group is coloured by a separate call, so an element listed in two
                     // groups takes the colour of the later group.
-                    MireVo.SecMark.MelementGraphicOverridingColor(doc, group.elmentIds, group.color, 0);
+                    MireVo.SecMark.MelementGraphicOverridingColor(doc, group.elementIds, group.color, 0);
                 }
             }
             else
