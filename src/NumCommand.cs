@@ -38,17 +38,17 @@ namespace MireVo
       foreach (Command.SharedParameterInfo sp in Command.sharedParamsList) {
         // A row whose GUID matches no shared parameter keeps whatever existence and group values
         // it already had.
-        foreach (Command.AddedSParameterInfo installedParamName in Command.addPlateSParametersList) {
-          if (installedParamName.APguid == sp.SPguid) {
-            installedParamName.APexist = sp.SPname ;
-            installedParamName.APgroup = sp.SPgroup ;
+        foreach (Command.AddedSParameterInfo addedParam in Command.addPlateSParametersList) {
+          if (addedParam.APguid == sp.SPguid) {
+            addedParam.APexist = sp.SPname ;
+            addedParam.APgroup = sp.SPgroup ;
           }
         } // Add Shared Parameters end foreach
 
-        foreach (Command.AddedSParameterInfo installedParamName in Command.addProfSParametersList) {
-          if (installedParamName.APguid == sp.SPguid) {
-            installedParamName.APexist = sp.SPname ;
-            installedParamName.APgroup = sp.SPgroup ;
+        foreach (Command.AddedSParameterInfo addedParam in Command.addProfSParametersList) {
+          if (addedParam.APguid == sp.SPguid) {
+            addedParam.APexist = sp.SPname ;
+            addedParam.APgroup = sp.SPgroup ;
           }
         } // Add Shared Parameters end foreach
       } // Check SParams list, rebuild addedParamsList rows for selected settings end foreach
